@@ -47,6 +47,20 @@ namespace ixsalio.telemetry.Tests
         }
 
         [Fact]
+        public void BatchJobMetricCarriesDurationAndDelay()
+        {
+            CapturedTelemetryClient client = new CapturedTelemetryClient();
+
+            client.trackBatchJobPerformanceMetric("batchMetric", "5637144576", "Post invoices", 120, 5);
+
+            MetricTelemetry metric = Assert.IsType<MetricTelemetry>(Assert.Single(client.Channel.Items));
+            Assert.Equal(1, metric.Count);
+            Assert.Equal(120, metric.Sum);
+            Assert.Equal("5", metric.Properties["delay"]);
+            Assert.Equal("Post invoices", metric.Properties["batchJobName"]);
+        }
+
+        [Fact]
         public void GetMetricAggregatesBothValuesIntoOneSeries()
         {
             CapturedTelemetryClient client = new CapturedTelemetryClient();

@@ -401,12 +401,14 @@ namespace ixsalio.telemetry
         {
             try
             {
-                // Only name and properties are set; the duration and delay arguments are not sent,
-                // so the metric carries no measured value.
+                // The duration is the metric's value; the start delay travels with it as "delay",
+                // as in the event forms above.
                 MetricTelemetry et = new MetricTelemetry();
                 et.Name = _metricName;
+                et.Sum = _durationSeconds;
                 et.Properties["batchJobId"] = _batchJobId;
                 et.Properties["batchJobName"] = _batchJobName;                
+                et.Properties["delay"] = _startDelay.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 cli.TrackMetric(et);
             }
             catch (Exception)
