@@ -38,8 +38,8 @@ namespace ixsalio.telemetry.Tests
             {
                 Assert.Equal("user1", item.Context.User.Id);
                 Assert.Equal("42", item.Context.Session.Id);
-                Assert.Equal("instance1", item.Context.Cloud.RoleName);
-                Assert.Equal("role1", item.Context.Cloud.RoleInstance);
+                Assert.Equal("role1", item.Context.Cloud.RoleName);
+                Assert.Equal("instance1", item.Context.Cloud.RoleInstance);
                 Assert.Equal("DAT", item.Context.GlobalProperties["company"]);
             }
             Assert.Equal(250, client.Channel.Items.OfType<EventTelemetry>().Single(e => e.Name == "posted").Metrics["duration"]);
@@ -61,17 +61,20 @@ namespace ixsalio.telemetry.Tests
         }
 
         [Fact]
-        public void GetMetricAggregatesBothValuesIntoOneSeries()
+        public void GetMetricKeepsDurationAndDelayInSeparateSeries()
         {
             CapturedTelemetryClient client = new CapturedTelemetryClient();
 
             client.getMetric("batchSeries", 120, 5);
             client.Flush();
 
-            MetricTelemetry metric = Assert.IsType<MetricTelemetry>(Assert.Single(client.Channel.Items));
-            Assert.Equal("batchSeries", metric.Name);
-            Assert.Equal(2, metric.Count);
-            Assert.Equal(125, metric.Sum);
+            Assert.Equal(2, client.Channel.Items.Count);
+            foreach (MetricTelemetry metric in client.Channel.Items.Cast<MetricTelemetry>())
+            {
+                Assert.Equal("batchSeries", metric.Name);
+                Assert.Equal(1, metric.Count);
+                Assert.Equal(metric.Properties["measure"] == "duration" ? 120 : 5, metric.Sum);
+            }
         }
 
         [Fact]
@@ -170,8 +173,8 @@ namespace ixsalio.telemetry.Tests
 
             Assert.Same(first, second);
             Assert.Equal("key1", second.Client.TelemetryConfiguration.InstrumentationKey);
-            Assert.Equal("instance1", second.Client.Context.Cloud.RoleName);
-            Assert.Equal("role1", second.Client.Context.Cloud.RoleInstance);
+            Assert.Equal("role1", second.Client.Context.Cloud.RoleName);
+            Assert.Equal("instance1", second.Client.Context.Cloud.RoleInstance);
         }
 
         [Fact]

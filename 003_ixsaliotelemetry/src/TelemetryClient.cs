@@ -43,10 +43,8 @@ namespace ixsalio.telemetry
             telemetryConfiguration.configuration = global::Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration.CreateDefault(); ;
             telemetryConfiguration.configuration.InstrumentationKey = _apiKey;
             cli = new Microsoft.ApplicationInsights.TelemetryClient(telemetryConfiguration.configuration);
-            // Instance name goes into RoleName and role name into RoleInstance; callers passing
-            // getInstanceName and getRoleName end up with that crossed mapping.
-            cli.Context.Cloud.RoleName = _instanceName;
-            cli.Context.Cloud.RoleInstance = _roleName;
+            cli.Context.Cloud.RoleName = _roleName;
+            cli.Context.Cloud.RoleInstance = _instanceName;
             cli.Context.User.Id = userId;
             cli.Context.Session.Id = sessionId;
         }
@@ -418,16 +416,16 @@ namespace ixsalio.telemetry
         }
 
         /// <summary>
-        /// Both values go into the same metric series, so its aggregates mix duration and delay,
-        /// e.g. 120 and 5 give count 2, sum 125.
+        /// Duration and delay are kept apart by the metric's "measure" dimension, so each has its
+        /// own series and aggregates.
         /// </summary>
         public void getMetric(string _metricId,int durationSec, int startDelayMin)
         {
             try
             {
-                Microsoft.ApplicationInsights.Metric m = cli.GetMetric(_metricId);
-                m.TrackValue(durationSec);
-                m.TrackValue(startDelayMin);
+                Microsoft.ApplicationInsights.Metric m = cli.GetMetric(_metricId, "measure");
+                m.TrackValue(durationSec, "duration");
+                m.TrackValue(startDelayMin, "delay");
             }
             catch (Exception)
             {

@@ -28,8 +28,8 @@ namespace ixsalio.telemetry
             config = global::Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration.CreateDefault(); ;
             config.InstrumentationKey = apiKey;
             Client = new Microsoft.ApplicationInsights.TelemetryClient(config);
-            Client.Context.Cloud.RoleName = _instanceName;
-            Client.Context.Cloud.RoleInstance = _roleName;
+            Client.Context.Cloud.RoleName = _roleName;
+            Client.Context.Cloud.RoleInstance = _instanceName;
             UpdateConfiguration();
         }
 
