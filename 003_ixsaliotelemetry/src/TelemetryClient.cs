@@ -40,7 +40,7 @@ namespace ixsalio.telemetry
             telemetryConfiguration = new TelemetryConfiguration();
             // Each client gets its own default configuration, so switching live metrics or
             // counters here does not touch other clients.
-            telemetryConfiguration.configuration = global::Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration.CreateDefault(); ;
+            telemetryConfiguration.configuration = Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration.CreateDefault();
             telemetryConfiguration.configuration.InstrumentationKey = _apiKey;
             cli = new Microsoft.ApplicationInsights.TelemetryClient(telemetryConfiguration.configuration);
             cli.Context.Cloud.RoleName = _roleName;

@@ -25,7 +25,7 @@ namespace ixsalio.telemetry
 
             // The Active or newly built configuration above is replaced here, so only the default
             // configuration with this key is used.
-            config = global::Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration.CreateDefault(); ;
+            config = Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration.CreateDefault();
             config.InstrumentationKey = apiKey;
             Client = new Microsoft.ApplicationInsights.TelemetryClient(config);
             Client.Context.Cloud.RoleName = _roleName;

@@ -141,7 +141,7 @@ namespace ixsalio.telemetry
                 // set, so UserTelemetryInitializer is absent from client configurations.
                 config.configuration = new Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration(_apiKey);
                 config.configuration.InstrumentationKey = _apiKey;
-                config.configuration.TelemetryInitializers.Add(new global::Microsoft.ApplicationInsights.DependencyCollector.HttpDependenciesParsingTelemetryInitializer());
+                config.configuration.TelemetryInitializers.Add(new Microsoft.ApplicationInsights.DependencyCollector.HttpDependenciesParsingTelemetryInitializer());
                 config.configuration.TelemetryInitializers.Add(new UserTelemetryInitializer());
             }
 
