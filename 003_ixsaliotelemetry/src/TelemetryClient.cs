@@ -74,30 +74,26 @@ namespace ixsalio.telemetry
         /// </summary>
         public static string getRoleName()
         {
-            string result;
             try
             {
-                result = EnvironmentFactory.GetApplicationEnvironment().Common.HostingEnvironment.ToString();
+                return EnvironmentFactory.GetApplicationEnvironment().Common.HostingEnvironment.ToString();
             }
             catch
             {
-                result = "NotFound";
+                return "NotFound";
             }
-            return result;
         }
 
         public static string getInstanceName()
         {
-            string result;
             try
             {
-                result = EnvironmentFactory.GetApplicationEnvironment().Infrastructure.HostedServiceName;
+                return EnvironmentFactory.GetApplicationEnvironment().Infrastructure.HostedServiceName;
             }
             catch
             {
-                result = "NotFound";
+                return "NotFound";
             }
-            return result;
         }
 
         /// <summary>
@@ -109,7 +105,6 @@ namespace ixsalio.telemetry
         {
             // Global properties are attached to every item this client sends, not only User,
             // Session and Event telemetry.
-            KeyValuePair<string, string> prop = new KeyValuePair<string, string>(_key, _value);
 
             // Updating property if it already exists, adding it otherwise
             if (cli.Context.GlobalProperties.ContainsKey(_key))
@@ -118,7 +113,7 @@ namespace ixsalio.telemetry
             }
             else
             {
-                cli.Context.GlobalProperties.Add(prop);
+                cli.Context.GlobalProperties.Add(_key, _value);
             }
         }
 

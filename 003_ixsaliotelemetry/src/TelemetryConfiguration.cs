@@ -81,7 +81,7 @@ namespace ixsalio.telemetry
             {
                 foreach (ITelemetryProcessor tp in configuration.TelemetryProcessors)
                 {
-                    if (tp is QuickPulseTelemetryProcessor) qpProcessor = tp as QuickPulseTelemetryProcessor;
+                    if (tp is QuickPulseTelemetryProcessor processor) qpProcessor = processor;
                 }
 
                 firstRunQP = false;

@@ -32,15 +32,13 @@ namespace ixsalio.telemetry
                     {
                         if (pagevConcrete.Properties.ContainsKey(userIdKey))
                         {
-                            string userId = pagevConcrete.Properties[userIdKey];
-                            pagevConcrete.Context.User.Id = userId;
+                            pagevConcrete.Context.User.Id = pagevConcrete.Properties[userIdKey];
                             pagevConcrete.Properties.Remove(userIdKey);
                         }
 
                         if (pagevConcrete.Properties.ContainsKey(sessionIdKey))
                         {
-                            string sessionId = pagevConcrete.Properties[sessionIdKey];
-                            pagevConcrete.Context.Session.Id = sessionId;
+                            pagevConcrete.Context.Session.Id = pagevConcrete.Properties[sessionIdKey];
                             pagevConcrete.Properties.Remove(sessionIdKey);
                         }
                         break;
@@ -51,15 +49,13 @@ namespace ixsalio.telemetry
                     {
                         if (evConcrete.Properties.ContainsKey(userIdKey))
                         {
-                            string userId = evConcrete.Properties[userIdKey];
-                            evConcrete.Context.User.Id = userId;
+                            evConcrete.Context.User.Id = evConcrete.Properties[userIdKey];
                             evConcrete.Properties.Remove(userIdKey);
                         }
 
                         if (evConcrete.Properties.ContainsKey(sessionIdKey))
                         {
-                            string sessionId = evConcrete.Properties[sessionIdKey];
-                            evConcrete.Context.Session.Id = sessionId;
+                            evConcrete.Context.Session.Id = evConcrete.Properties[sessionIdKey];
                             evConcrete.Properties.Remove(sessionIdKey);
                         }
                         break;
@@ -70,15 +66,13 @@ namespace ixsalio.telemetry
                     {
                         if (exConcrete.Properties.ContainsKey(userIdKey))
                         {
-                            string userId = exConcrete.Properties[userIdKey];
-                            exConcrete.Context.User.Id = userId;
+                            exConcrete.Context.User.Id = exConcrete.Properties[userIdKey];
                             exConcrete.Properties.Remove(userIdKey);
                         }
 
                         if (exConcrete.Properties.ContainsKey(sessionIdKey))
                         {
-                            string sessionId = exConcrete.Properties[sessionIdKey];
-                            exConcrete.Context.Session.Id = sessionId;
+                            exConcrete.Context.Session.Id = exConcrete.Properties[sessionIdKey];
                             exConcrete.Properties.Remove(sessionIdKey);
                         }
                         break;
@@ -89,15 +83,13 @@ namespace ixsalio.telemetry
                     {
                         if (metConcrete.Properties.ContainsKey(userIdKey))
                         {
-                            string userId = metConcrete.Properties[userIdKey];
-                            metConcrete.Context.User.Id = userId;
+                            metConcrete.Context.User.Id = metConcrete.Properties[userIdKey];
                             metConcrete.Properties.Remove(userIdKey);
                         }
 
                         if (metConcrete.Properties.ContainsKey(sessionIdKey))
                         {
-                            string sessionId = metConcrete.Properties[sessionIdKey];
-                            metConcrete.Context.Session.Id = sessionId;
+                            metConcrete.Context.Session.Id = metConcrete.Properties[sessionIdKey];
                             metConcrete.Properties.Remove(sessionIdKey);
                         }
                         break;
