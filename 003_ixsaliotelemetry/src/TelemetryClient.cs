@@ -396,13 +396,13 @@ namespace ixsalio.telemetry
             {
                 // The duration is the metric's value; the start delay travels with it as "delay",
                 // as in the event forms above.
-                MetricTelemetry et = new MetricTelemetry();
-                et.Name = _metricName;
-                et.Sum = _durationSeconds;
-                et.Properties["batchJobId"] = _batchJobId;
-                et.Properties["batchJobName"] = _batchJobName;                
-                et.Properties["delay"] = _startDelay.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                cli.TrackMetric(et);
+                MetricTelemetry mt = new MetricTelemetry();
+                mt.Name = _metricName;
+                mt.Sum = _durationSeconds;
+                mt.Properties["batchJobId"] = _batchJobId;
+                mt.Properties["batchJobName"] = _batchJobName;                
+                mt.Properties["delay"] = _startDelay.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                cli.TrackMetric(mt);
             }
             catch (Exception)
             {
